@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Spins the selection marker around the world up axis.
+/// </summary>
+public class Selector : MonoBehaviour {
+
+
+	
+	private float rotationPerMinute = 100.0f;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		// Despite the field name, this turns 100 degrees per second.
+		transform.Rotate(Vector3.up, Time.deltaTime * rotationPerMinute);
+	}
+
+
+}
