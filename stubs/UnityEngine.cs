@@ -51,7 +51,7 @@ namespace UnityEngine {
 	}
 
 	public struct Ray {
-		public Vector3 origin, direction;
+		public Vector3 origin;
 	}
 
 	public struct RaycastHit {
@@ -153,13 +153,13 @@ namespace UnityEngine {
 
 		/// <summary>The stand-in screen shows the board from straight above, one unit to a world unit.</summary>
 		public Ray ScreenPointToRay(Vector3 point) =>
-			new Ray { origin = new Vector3(point.x, 100, point.y), direction = new Vector3(0, -1, 0) };
+			new Ray { origin = new Vector3(point.x, 100, point.y) };
 	}
 
 	public class Rigidbody : Component {
 		public Vector3 velocity;
 		public void AddForce(Vector3 force) { velocity = velocity + force * Time.deltaTime; }
-		public bool IsSleeping() => velocity.x == 0 && velocity.y == 0 && velocity.z == 0;
+		public bool IsSleeping() => velocity.magnitude == 0;
 	}
 
 	public static class Physics {
@@ -168,13 +168,14 @@ namespace UnityEngine {
 			Renderer nearest = Engine.Live()
 				.Where(go => go.layer != LayerMask.NameToLayer("Ignore Raycast"))
 				.Select(go => go.GetComponent<Renderer>())
-				.Where(r => r != null && Over(r.bounds, ray.origin) && r.bounds.max.y <= ray.origin.y)
+				.Where(r => r != null && Under(r.bounds, ray.origin))
 				.OrderByDescending(r => r.bounds.max.y).FirstOrDefault();
 			hit = new RaycastHit { transform = nearest?.transform };
 			return nearest != null;
 		}
 
-		internal static bool Over(Bounds b, Vector3 p) => p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z;
+		/// <summary>Whether box b lies straight below point p.</summary>
+		static bool Under(Bounds b, Vector3 p) => p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && b.max.y <= p.y;
 
 		static bool Overlap(Bounds a, Bounds b) =>
 			a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;
@@ -185,17 +186,13 @@ namespace UnityEngine {
 			foreach (Rigidbody body in bodies) {
 				Vector3 v = body.velocity, pos = body.transform.position;
 				bool onBoard = Engine.Live().Any(go => go.GetComponent<Rigidbody>() == null
-					&& go.GetComponent<Renderer>() is Renderer r && Over(r.bounds, pos) && r.bounds.max.y <= pos.y);
+					&& go.GetComponent<Renderer>() is Renderer r && Under(r.bounds, pos));
 				if (onBoard) {
 					v.y = 0;
 					float speed = v.magnitude;
 					v = speed > 0 ? v * (Math.Max(0, speed - 10 * Time.deltaTime) / speed) : v;
 				} else {
 					v.y -= 9.81f * Time.deltaTime;
-				}
-				if (v.magnitude == 0) {
-					body.velocity = v;
-					continue;
 				}
 				Vector3 next = pos + v * Time.deltaTime, half = body.transform.localScale * 0.5f;
 				Rigidbody ahead = bodies.FirstOrDefault(o => o != body
