@@ -43,7 +43,6 @@ public static class Host {
 		if (Buttons.TryGetValue(command, out string button) && !Engine.Live().Any(go => go.name == button)) {
 			return button + " is hidden\n" + Screen();
 		}
-		GameManager game = Engine.scene.Select(go => go.GetComponent<GameManager>()).First(g => g != null);
 		if (words.Length == 4 && command == "press" && counted && Number(words[1], out x) && Number(words[2], out z)) {
 			Input.mousePosition = new Vector3(x, z, 0);
 			Input.buttons.Add("Fire1");
@@ -55,6 +54,7 @@ public static class Host {
 			Frames(n);
 			Input.axes["Mouse X"] = 0;
 		} else if (words.Length == 1 && (command == "board" || command == "restart")) {
+			GameManager game = Engine.scene.Select(go => go.GetComponent<GameManager>()).First(g => g != null);
 			if (command == "board") game.BoardButtonPressed(); else game.RestartGame();
 			Frames(1);
 		} else {
