@@ -38,12 +38,11 @@ public static class Host {
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string command = words.Length > 0 ? words[0] : "";
 		int n = 0;
-		float x = 0, z = 0;
 		bool counted = words.Length > 1 && int.TryParse(words[^1], out n) && n >= 0;
 		if (Buttons.TryGetValue(command, out string button) && !Engine.Live().Any(go => go.name == button)) {
 			return button + " is hidden\n" + Screen();
 		}
-		if (words.Length == 4 && command == "press" && counted && Number(words[1], out x) && Number(words[2], out z)) {
+		if (words.Length == 4 && command == "press" && counted && Number(words[1], out float x) && Number(words[2], out float z)) {
 			Input.mousePosition = new Vector3(x, z, 0);
 			Input.buttons.Add("Fire1");
 			Frames(n);

@@ -47,7 +47,7 @@ namespace UnityEngine {
 
 	public struct Bounds {
 		public Vector3 min, max;
-		internal static Bounds Of(Transform t) => new Bounds { min = t.position - t.localScale * 0.5f, max = t.position + t.localScale * 0.5f };
+		internal static Bounds Around(Vector3 centre, Vector3 size) => new Bounds { min = centre - size * 0.5f, max = centre + size * 0.5f };
 	}
 
 	public struct Ray {
@@ -131,7 +131,7 @@ namespace UnityEngine {
 
 	public class Renderer : Component {
 		public Material material;
-		public Bounds bounds => Bounds.Of(transform);
+		public Bounds bounds => Bounds.Around(transform.position, transform.localScale);
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -194,9 +194,9 @@ namespace UnityEngine {
 				} else {
 					v.y -= 9.81f * Time.deltaTime;
 				}
-				Vector3 next = pos + v * Time.deltaTime, half = body.transform.localScale * 0.5f;
+				Vector3 next = pos + v * Time.deltaTime;
 				Rigidbody ahead = bodies.FirstOrDefault(o => o != body
-					&& Overlap(new Bounds { min = next - half, max = next + half }, Bounds.Of(o.transform))
+					&& Overlap(Bounds.Around(next, body.transform.localScale), Bounds.Around(o.transform.position, o.transform.localScale))
 					&& Dot(o.transform.position - pos, v) > 0);
 				if (ahead != null) {
 					ahead.velocity = v;
