@@ -71,6 +71,7 @@ public class GameManager : MonoBehaviour {
 
 
 	private bool shooted;
+	private bool isGameOver;
 
 	private Piece selectedPiece;
 	private Piece[] allPieces;
@@ -405,7 +406,7 @@ public class GameManager : MonoBehaviour {
 			float maxY = rend.bounds.max.y;
 
 			// Places the rotating selector just above the piece's top using its renderer bounds.
-			pieceSelector.transform.position = new Vector3(pos.x, pos.y + maxY - 0.5f, pos.z);
+			pieceSelector.transform.position = new Vector3(pos.x, maxY, pos.z);
 
 		}
 		
@@ -563,6 +564,12 @@ public class GameManager : MonoBehaviour {
 	private void EndOfTurn() {
 		textPower.SetActive(false);
 
+		// A lost king ends the game; a later turn end only clears the shot's selection.
+		if(isGameOver) {
+			SelectPiece(null);
+			return;
+		}
+
 		showTutorialAim = true;
 
 		isWhiteTurn = ! isWhiteTurn;
@@ -573,6 +580,8 @@ public class GameManager : MonoBehaviour {
 
 	private IEnumerator EndOfGame() {
 	
+		isGameOver = true;
+
 		// With every piece unraycastable, no further selections are possible after the game ends.
 		SetPiecesLayer(LayerMask.NameToLayer(LAYER_IGNORE_RAYCAST), null);
 

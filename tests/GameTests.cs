@@ -110,6 +110,13 @@ public class GameTests {
 		Assert.DoesNotContain("Selected", Host.Run("press -1 -3 1"));
 	}
 
+	[Fact]
+	public void FlickingTheOwnKingOffLosesForGood() {
+		string screen = Play("press 0 -3 1", "right 100", "press 0 -3 100", "wait 100");
+		Assert.Contains("camera: Top Camera\nText - Information Board: Player 2 wins!\nbutton: Button - Restart\n", screen);
+		Assert.DoesNotContain("Selected", Host.Run("press 1 -3 1"));
+	}
+
 	// Job 8: the Board button goes back to the overview and clears the selection.
 	[Fact]
 	public void BoardButtonClearsTheSelection() {
