@@ -7,7 +7,7 @@ public class Selector : MonoBehaviour {
 
 
 	
-	private float rotationPerMinute = 100.0f;
+	private float rotationPerSecond = 100.0f;
 
 	// Use this for initialization
 	void Start () {
@@ -16,8 +16,7 @@ public class Selector : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Despite the field name, this turns 100 degrees per second.
-		transform.Rotate(Vector3.up, Time.deltaTime * rotationPerMinute);
+		transform.Rotate(Vector3.up, Time.deltaTime * rotationPerSecond);
 	}
 
 
