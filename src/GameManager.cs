@@ -93,7 +93,7 @@ public class GameManager : MonoBehaviour {
 
 
 	// Power Gauge
-	private float flick_thurst = 0f;
+	private float flick_thrust = 0f;
 	private bool  flick_charge = false;
 	private bool  fire_up = false;
 	private bool  fire_down = false;
@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		// Runs every frame because the camera orbits and distances change continuously.
-		HidePiecesThatBother2();
+		HidePiecesThatBother();
 
 	}
 
@@ -225,7 +225,7 @@ public class GameManager : MonoBehaviour {
 
 
 
-	private void HidePiecesThatBother2() {
+	private void HidePiecesThatBother() {
 	
 		if(selectedPiece == null) {
 			return;
@@ -302,12 +302,12 @@ public class GameManager : MonoBehaviour {
 						// Power grows 8 per frame held and is clamped to 700, so full charge takes
 						// about 88 frames, and the shown percentage is power/700*100. Because the
 						// step is per frame, charge speed depends on frame rate.
-						flick_thurst += powerStep;
-						print ("Count = " + flick_thurst);
+						flick_thrust += powerStep;
+						print ("Count = " + flick_thrust);
 
 						textPower.SetActive(true);
-					    flick_thurst = Mathf.Clamp(flick_thurst, 0, relativePower);
-						textPowerText.text = "" +  (int)(flick_thurst/relativePower * 100);
+					    flick_thrust = Mathf.Clamp(flick_thrust, 0, relativePower);
+						textPowerText.text = "" +  (int)(flick_thrust/relativePower * 100);
 
 					
 
@@ -331,7 +331,7 @@ public class GameManager : MonoBehaviour {
 		} else if(fire_down) {
 			flick(selectedPiece);
 			fire_down = false;
-			flick_thurst = 0f;
+			flick_thrust = 0f;
 			buttonPower.SetActive(false);
 
 		}
@@ -344,13 +344,13 @@ public class GameManager : MonoBehaviour {
 
 
 
-	private void SeeThroughGameObject(Piece target, bool allow) {
+	private void SeeThroughGameObject(Piece target, bool seeThrough) {
 		if(target != null) {
 			Renderer rend = target.gameObject.GetComponent<Renderer>();
 
 			// A true flag selects the see-through material; otherwise the piece gets its player's
 			// visible material.
-			rend.material = allow == true ? materialPieceNotvisible : target.isWhite == true ? materialPieceVisible : materialPieceVisiblePlayer2;
+			rend.material = seeThrough ? materialPieceNotvisible : target.isWhite == true ? materialPieceVisible : materialPieceVisiblePlayer2;
 		}
 	}
 
@@ -436,11 +436,11 @@ public class GameManager : MonoBehaviour {
 			Vector3 direction = selectedPiece.transform.position - Camera.main.transform.position;
 			// Y is the piece's height, not the height difference, so the push keeps some upward
 			// tilt tied to board height before normalizing.
-			Vector3 direction2 = new Vector3(direction.x, selectedPiece.transform.position.y, direction.z);
-			direction2.Normalize();
+			Vector3 flickDirection = new Vector3(direction.x, selectedPiece.transform.position.y, direction.z);
+			flickDirection.Normalize();
 
 			// Force is power times 1.5, so a full charge pushes with 1050.
-			body.AddForce((direction2 * flick_thurst * powerMultiplier));
+			body.AddForce((flickDirection * flick_thrust * powerMultiplier));
 		}
 
 		shooted = true;
