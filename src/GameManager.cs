@@ -240,7 +240,7 @@ public class GameManager : MonoBehaviour {
 			if(piece != null && piece != selectedPiece) {
 				float distancePieceToCamera = Vector3.Distance(Camera.main.transform.position, piece.gameObject.transform.position);
 
-				bool allow = distancePieceToCamera > distanceToTarget * alphaTolerance ? true : false;
+				bool allow = distancePieceToCamera > distanceToTarget * alphaTolerance;
 				
 
 				SeeThroughGameObject(piece, !allow);
@@ -262,8 +262,7 @@ public class GameManager : MonoBehaviour {
 	private bool CanSelectPiece(Piece piece) {
 		
 		// A tap on a non-piece collider gives a null piece and is rejected here.
-		bool can = piece != null && piece.isWhite == isWhiteTurn ? true : false;
-		return can;
+		return piece != null && piece.isWhite == isWhiteTurn;
 	}
 
 
@@ -272,7 +271,6 @@ public class GameManager : MonoBehaviour {
 
 			bool showTutorialAimTemp = false;
 	  		RaycastHit hit;
-		   	hit = new RaycastHit();
 		   	// The selected piece stays on its own layer while the others move to Ignore Raycast.
 		   	// After a selection, only it or the board can be hit.
 		   	bool hitSomething = Physics.Raycast (Camera.main.ScreenPointToRay (Input.mousePosition), out hit);
@@ -350,7 +348,7 @@ public class GameManager : MonoBehaviour {
 
 			// A true flag selects the see-through material; otherwise the piece gets its player's
 			// visible material.
-			rend.material = seeThrough ? materialPieceNotvisible : target.isWhite == true ? materialPieceVisible : materialPieceVisiblePlayer2;
+			rend.material = seeThrough ? materialPieceNotvisible : target.isWhite ? materialPieceVisible : materialPieceVisiblePlayer2;
 		}
 	}
 
@@ -440,7 +438,7 @@ public class GameManager : MonoBehaviour {
 			flickDirection.Normalize();
 
 			// Force is power times 1.5, so a full charge pushes with 1050.
-			body.AddForce((flickDirection * flick_thrust * powerMultiplier));
+			body.AddForce(flickDirection * flick_thrust * powerMultiplier);
 		}
 
 		shooted = true;
@@ -535,7 +533,7 @@ public class GameManager : MonoBehaviour {
 	
 		Text text = textPlayer.GetComponent<Text>();
 		if(text != null) {
-			text.text = isWhiteTurn == true ? TEXT_TURN_WHITE : TEXT_TURN_BLACK;
+			text.text = isWhiteTurn ? TEXT_TURN_WHITE : TEXT_TURN_BLACK;
 		}
 
 	}
@@ -588,7 +586,7 @@ public class GameManager : MonoBehaviour {
 		textPlayer.SetActive(false);
 		pieceSelector.SetActive(false);
 
-		SetTextInformation((isWhiteTurn == true ? TEXT_TURN_WHITE : TEXT_TURN_BLACK) + TEXT_END);
+		SetTextInformation((isWhiteTurn ? TEXT_TURN_WHITE : TEXT_TURN_BLACK) + TEXT_END);
 		buttonRestart.SetActive(true);
 		EnableTopViewCamera();
 
