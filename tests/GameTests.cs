@@ -23,7 +23,7 @@ public class GameTests {
 		Assert.Equal(StartScreen, Play());
 	}
 
-	// Job 2: a tap on an own piece selects it.
+	// A tap on an own piece selects it.
 	[Fact]
 	public void TapSelectsAnOwnPiece() {
 		string screen = Play("press 0 -3 1");
@@ -41,7 +41,7 @@ public class GameTests {
 		Assert.Equal(StartScreen, Play(tap));
 	}
 
-	// Job 3: the flick goes the way the turned camera looks.
+	// The flick goes the way the turned camera looks.
 	[Fact]
 	public void RightArrowTurnsTheFlick() {
 		Play("press 0 -3 1", "right 20", "press 0 -3 41", "wait 150");
@@ -49,7 +49,7 @@ public class GameTests {
 		Assert.Equal(36, Math.Atan2(king.x, king.z + 3) * 180 / Math.PI, 0);
 	}
 
-	// Job 4: holding over the selected piece charges it.
+	// Holding over the selected piece charges it.
 	[Fact]
 	public void HoldingChargesThePower() {
 		string screen = Play("press 0 -3 1", "press 0 -3 41");
@@ -68,7 +68,7 @@ public class GameTests {
 		Assert.Contains("Text - Information Piece: Tap & Hold over piece to flick!", Play("press 0 -3 1", "press 2 0 1"));
 	}
 
-	// Job 5: the flicked piece comes to rest and the turn passes.
+	// The flicked piece comes to rest and the turn passes.
 	[Fact]
 	public void FlickPassesTheTurnOnceThePieceRests() {
 		string screen = Play("press 0 -3 1", "press 0 -3 41", "wait 150");
@@ -84,7 +84,7 @@ public class GameTests {
 		Assert.Contains("Black Piece -1 (-1.0, 0.3)", screen);
 	}
 
-	// Job 6: a piece below the board is removed.
+	// A piece below the board is removed.
 	[Fact]
 	public void KnockedOffPieceIsRemovedWithoutPassingTheTurnAgain() {
 		string screen = Play("press 1 -3 1", "press 1 -3 70", "wait 150");
@@ -99,7 +99,7 @@ public class GameTests {
 		Assert.Contains("Text - Player: Player 2\n", screen);
 	}
 
-	// Job 7: a lost king gives the other side the game.
+	// A lost king gives the other side the game.
 	static readonly string[] Win = { "press 0 -3 1", "press 0 -3 100", "wait 150" };
 
 	[Fact]
@@ -117,21 +117,21 @@ public class GameTests {
 		Assert.DoesNotContain("Selected", Host.Run("press 1 -3 1"));
 	}
 
-	// Job 8: the Board button goes back to the overview and clears the selection.
+	// The Board button goes back to the overview and clears the selection.
 	[Fact]
 	public void BoardButtonClearsTheSelection() {
 		Assert.Equal(StartScreen, Play("press 0 -3 1", "board"));
 		Assert.Contains("White Piece -1 (-1.0, -3.0) Selected", Host.Run("press -1 -3 1"));
 	}
 
-	// Job 9: the Restart button starts a fresh match.
+	// The Restart button starts a fresh match.
 	[Fact]
 	public void RestartButtonStartsAFreshMatch() {
 		Play(Win);
 		Assert.Equal(StartScreen, Host.Run("restart"));
 	}
 
-	// Job 10: pieces between the follow camera and the selected piece are see-through.
+	// Pieces between the follow camera and the selected piece are see-through.
 	[Fact]
 	public void PiecesNearTheCameraAreSeeThroughUntilTheOverview() {
 		string screen = Play("press 0 -3 1", "press 0 -3 41", "wait 20");
@@ -140,7 +140,7 @@ public class GameTests {
 		Assert.Contains("White Piece -1 (-1.0, -3.0) Visible", Host.Run("wait 100"));
 	}
 
-	// Job 11: the selector spins 100 degrees a second.
+	// The selector spins 100 degrees a second.
 	[Fact]
 	public void SelectorSpins() {
 		Assert.Contains("turned 4.0", Play("press 0 -3 1"));
